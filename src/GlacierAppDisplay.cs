@@ -1,7 +1,6 @@
 using System.ComponentModel;
 using Agilent.SA.Application.Controls;
 using Agilent.SA.InstInterfaces;
-using Agilent.SA.Vsa.Interfaces;
 
 namespace Agilent.SA.Glacier
 {

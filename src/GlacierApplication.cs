@@ -5,11 +5,8 @@ using Agilent.SA.Serialize;
 using Agilent.SA.Application;
 using Keysight.SA.Data;
 using Agilent.SA.Types;
-using Agilent.SA.WebInterface;
-using Agilent.SA.Vsa.Interfaces;
 using System.Windows.Forms;
 using Agilent.SA.Glacier;
-using Agilent.SA.UserInterface;
 using Xsa.Measurement.Core;
 
 namespace Agilent.SA.Glacier

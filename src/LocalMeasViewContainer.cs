@@ -10,7 +10,6 @@ using Agilent.SA.InstInterfaces;
 using Agilent.SA.SystemApplication;
 using Agilent.Vsa.Instrument;
 using Agilent.Vsa.Instrument.Status;
-using Agilent.SA.Web;
 using System.Threading;
 using Keysight.SA.Data;
 using Xsa.InstConfiguration;

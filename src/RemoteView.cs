@@ -2,7 +2,6 @@ using Agilent.SA.Application.Controls;
 using Agilent.SA.AppCommon;
 using Agilent.SA.InstInterfaces;
 using Agilent.SA.IACUI;
-using Agilent.SA.Web;
 
 using System;
 using System.Drawing;

@@ -1,0 +1,112 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using Agilent.SA.AppCommon;
+using Agilent.SA.Glacier;
+using Agilent.SA.InstInterfaces;
+using Agilent.SA.SystemApplication;
+using HostStandIn;
+
+namespace Glacier.Tests
+{
+    /// <summary>The stand-in host started as its Main starts it, its console lines kept.</summary>
+    sealed class HostRun : IDisposable
+    {
+        public const string CloseMs = "ANALYSIS_STANDIN_CLOSE_MS";
+        readonly StringWriter _output = new StringWriter();
+        readonly TextWriter _console = Console.Out;
+        public readonly HostForm Form;
+
+        public HostRun(string measName = "LOC", UiType ui = UiType.Forms)
+        {
+            Console.SetOut(TextWriter.Synchronized(_output));
+            Form = HostProgram.Start(measName, ui);
+            Form.Show();
+            Pump(100);
+        }
+
+        public LocalMeasurement Local { get { return (LocalMeasurement)Form.App.GetMeasurement("LOC"); } }
+
+        public RemoteMeasurement Remote { get { return (RemoteMeasurement)Form.App.GetMeasurement("REM"); } }
+
+        public string[] Lines { get { return _output.ToString().Split('\n').Select(l => l.TrimEnd('\r')).ToArray(); } }
+
+        public ImmediateActionButton Key(string name) { return (ImmediateActionButton)Find("", name); }
+
+        /// <summary>A control of the view (LocalView or RemoteView) or of the whole form.</summary>
+        public Control Find(string view, string name)
+        {
+            Control parent = view == "" ? Form : Form.Controls.Find(view, true)[0];
+            return parent.Controls.Find(name, true)[0];
+        }
+
+        public static void Pump(int ms)
+        {
+            Stopwatch watch = Stopwatch.StartNew();
+            while (watch.ElapsedMilliseconds < ms)
+            {
+                Application.DoEvents();
+                Thread.Sleep(10);
+            }
+        }
+
+        /// <summary>Runs the form's queue until the condition holds (or ten seconds pass).</summary>
+        public static bool WaitFor(Func<bool> condition)
+        {
+            Stopwatch watch = Stopwatch.StartNew();
+            while (!condition() && watch.ElapsedMilliseconds < 10000)
+            {
+                Application.DoEvents();
+                Thread.Sleep(10);
+            }
+            return condition();
+        }
+
+        public bool WaitForLine(string line) { return WaitFor(() => Lines.Contains(line)); }
+
+        public void Dispose()
+        {
+            Form.Close();
+            Form.Dispose();
+            Console.SetOut(_console);
+            Installations.Clear();
+            SystemInfo.ProductFamily = default(Keysight.SA.InstConfInterfaces.ProductFamilyEnum);
+            Environment.SetEnvironmentVariable(CloseMs, null);
+        }
+    }
+
+    /// <summary>What a LocalMeasurement raises, in order.</summary>
+    sealed class LocalEvents
+    {
+        readonly List<string> _events = new List<string>();
+
+        public LocalEvents(LocalMeasurement meas)
+        {
+            meas.GlacierBootStart += () => Add("boot start");
+            meas.GlacierBootMsg += msg => Add("boot: " + msg);
+            meas.GlacierBootStop += hadError => Add("boot stop " + hadError);
+            meas.GlacierTerminated += normalExit => Add("terminated " + normalExit);
+        }
+
+        void Add(string e) { lock (_events) _events.Add(e); }
+
+        public string[] All { get { lock (_events) return _events.ToArray(); } }
+
+        public bool WaitFor(string e) { return HostRun.WaitFor(() => All.Contains(e)); }
+
+        /// <summary>The analysis program's process, named in its first boot line.</summary>
+        public Process Program
+        {
+            get
+            {
+                HostRun.WaitFor(() => All.Any(e => e.Contains("process ")));
+                string first = All.First(e => e.Contains("process "));
+                return Process.GetProcessById(int.Parse(first.Substring(first.LastIndexOf(' ') + 1)));
+            }
+        }
+    }
+}

@@ -76,6 +76,7 @@ namespace Agilent.SA.Glacier
             // The measurement can raise VsaStart itself, which takes the same path as pressing key
             // A.
             _meas.VsaStart += new LocalMeasurement.VsaStartHandler(VsaStart);
+			this.ActiveViewDisplayed += new System.EventHandler(OnActiveViewDisplayed);
 
 			PanelBase.SetContext(_sfkPanel);
 		}
@@ -193,6 +194,7 @@ namespace Agilent.SA.Glacier
 					_meas.GlacierStatusChange -= new LocalMeasurement.GlacierStatusHandler(GlacierStatusChange);
 				    _meas.VsaStart -= new LocalMeasurement.VsaStartHandler(VsaStart);
 				}
+				this.ActiveViewDisplayed -= new System.EventHandler(OnActiveViewDisplayed);
 
 				if(components != null)
 				{

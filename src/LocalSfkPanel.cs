@@ -16,8 +16,8 @@ namespace Agilent.SA.Glacier
 
 		private   AppCommon.ImmediateActionButton _startGlacierA;
 		/// <summary>
-		/// Created at field init, so ModeButtons is never null, but the four selection buttons are
-		/// not added to it here.
+		/// Created at field init, so ModeButtons is never null. InitializeComponent adds the four
+		/// selection buttons to it.
 		/// </summary>
 		private OneOfNButtonCollection _modes = new OneOfNButtonCollection();
 		private   OneOfNSelectionButton _modeOnly;
@@ -253,6 +253,10 @@ namespace Agilent.SA.Glacier
             this.Controls.Add(this._allMode);
             this.Controls.Add(this._fewKeys);
             this.Controls.Add(this._allKeys);
+            this._modes.Add(this._modeOnly);
+            this._modes.Add(this._allMode);
+            this._modes.Add(this._fewKeys);
+            this._modes.Add(this._allKeys);
             this.Name = "LocalSfkPanel";
             resources.ApplyResources(this, "$this");
             this.ResumeLayout(false);

@@ -70,6 +70,8 @@ namespace Glacier.Tests
 
         public void Dispose()
         {
+            // What the plug-in handed to the form's thread runs before the form goes.
+            Pump(500);
             Form.Close();
             Form.Dispose();
             Console.SetOut(_console);

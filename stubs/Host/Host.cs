@@ -96,9 +96,14 @@ namespace HostStandIn
 
         protected override void OnFormClosed(FormClosedEventArgs e)
         {
-            PanelBase.ContextChanged -= ShowSoftkeys;
             App?.Stop();
             base.OnFormClosed(e);
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            PanelBase.ContextChanged -= ShowSoftkeys;
+            base.Dispose(disposing);
         }
     }
 

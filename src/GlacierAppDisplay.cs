@@ -15,9 +15,9 @@ namespace Agilent.SA.Glacier
         private Container components = null;
 
         /// <summary>
-        /// Builds one view per measurement that exists. The local view comes from the application's
-        /// current measurement, and the remote view comes from the measurement named "REM". Either
-        /// one may be missing.
+        /// Builds one view per measurement that exists. The local view comes from the measurement
+        /// named "LOC", and the remote view comes from the measurement named "REM". Either one may
+        /// be missing.
         /// </summary>
         public GlacierAppDisplay(InstrumentStyle theStyle, Agilent.SA.Application.IApplication theApp) : base(theStyle, theApp)
 		{
@@ -28,7 +28,7 @@ namespace Agilent.SA.Glacier
 
             if (Application != null)
             {
-                Agilent.SA.Application.IMeasurement currentMeas =Application.CurrentMeasurement;
+                Agilent.SA.Application.IMeasurement currentMeas =Application.GetMeasurement("LOC");
 
                 if (currentMeas != null)
                 {
@@ -42,10 +42,11 @@ namespace Agilent.SA.Glacier
                 {
                     RemoteMeasViewContainer remViewContainer = new RemoteMeasViewContainer(remoteMeas, this);
                     AddView(remoteMeas, remViewContainer);
+                    if (remoteMeas == Application.CurrentMeasurement)
+                        _currentMeasView = remViewContainer;
                 }
 
-                // Only the current measurement's view becomes active. The remote view is added but
-                // is never made active here.
+                // Only the current measurement's view becomes active.
                 if (_currentMeasView != null)
                     ActiveMeasurementView = _currentMeasView;
             }

@@ -33,7 +33,7 @@ namespace Glacier.Tests
 
         public RemoteMeasurement Remote { get { return (RemoteMeasurement)Form.App.GetMeasurement("REM"); } }
 
-        public string[] Lines { get { return _output.ToString().Split('\n').Select(l => l.TrimEnd('\r')).ToArray(); } }
+        public string[] Lines { get { return _output.ToString().Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries).Select(l => l.TrimEnd('\r')).ToArray(); } }
 
         public ImmediateActionButton Key(string name) { return (ImmediateActionButton)Find("", name); }
 
@@ -100,15 +100,13 @@ namespace Glacier.Tests
 
         public bool WaitFor(string e) { return HostRun.WaitFor(() => All.Contains(e)); }
 
-        /// <summary>The analysis program's process, named in its first boot line.</summary>
-        public Process Program
+        /// <summary>Kills the analysis program, whose process its first boot line names.</summary>
+        public void KillProgram()
         {
-            get
-            {
-                HostRun.WaitFor(() => All.Any(e => e.Contains("process ")));
-                string first = All.First(e => e.Contains("process "));
-                return Process.GetProcessById(int.Parse(first.Substring(first.LastIndexOf(' ') + 1)));
-            }
+            HostRun.WaitFor(() => All.Any(e => e.Contains("process ")));
+            string first = All.First(e => e.Contains("process "));
+            using (Process kill = Process.Start("kill", "-9 " + first.Substring(first.LastIndexOf(' ') + 1)))
+                kill.WaitForExit();
         }
     }
 }

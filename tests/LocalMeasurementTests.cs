@@ -30,7 +30,7 @@ namespace Glacier.Tests
                 events = new LocalEvents(host.Local);
                 host.Local.OnStartButton("A");
                 Assert.True(host.Local.IsGlacierRunning);
-                events.Program.Kill();
+                events.KillProgram();
                 Assert.True(events.WaitFor("terminated False"));
                 Assert.Equal(new[] { "boot stop True", "terminated False" }, events.All.Skip(events.All.Length - 2));
                 Assert.False(host.Local.IsGlacierStarting);

@@ -70,7 +70,7 @@ namespace Glacier.Tests
                 events = new LocalEvents(host.Local);
                 keyB.PerformClick();
                 Assert.False(keyA.Enabled || keyB.Enabled);
-                events.Program.Kill();
+                events.KillProgram();
                 Assert.True(events.WaitFor("terminated False"));
                 Assert.True(HostRun.WaitFor(() => keyA.Enabled && keyB.Enabled && !Message(host).Contains(SelectMode)));
                 Assert.True(bootlog.Visible);
@@ -153,7 +153,7 @@ namespace Glacier.Tests
                 int presses = Array.FindAll(host.Lines, l => l == "front panel key: IDD_BTN_MEAS").Length;
                 PanelBase.SetContext(local);
                 Assert.True(HostRun.WaitFor(() => Array.FindAll(host.Lines, l => l == "front panel key: IDD_BTN_MEAS").Length > presses));
-                events.Program.Kill();
+                events.KillProgram();
                 Assert.True(events.WaitFor("terminated False"));
             }
         }

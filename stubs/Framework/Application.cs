@@ -41,7 +41,7 @@ namespace Agilent.SA.Application
         /// <summary>Set by the host when the user selects this application.</summary>
         public bool IsSelected { get; set; }
 
-        public bool IsStarted { get; private set; }
+        bool IsStarted { get; set; }
 
         public virtual void Initialize(IApplicationInfo appInfo, string measName) { }
 
@@ -96,9 +96,7 @@ namespace Agilent.SA.Application
     {
         public enum DisplayTitleScpi { RemoteMeasurement }
 
-        public string DisplayTitle { get; private set; }
-
-        public void InitializeDisplayTitle(string title, DisplayTitleScpi scpi) { DisplayTitle = title; }
+        public void InitializeDisplayTitle(string title, DisplayTitleScpi scpi) { }
     }
 
     public abstract class MeasurementBase : IMeasurement

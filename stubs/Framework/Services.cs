@@ -145,7 +145,7 @@ namespace Agilent.SA.SystemApplication
 namespace Agilent.Vsa.Instrument.Status
 {
     [Flags]
-    public enum StatusBitsType { STB_NONE = 0, STB_ERR = 0x04 }
+    public enum StatusBitsType { STB_ERR = 0x04 }
 }
 
 namespace Agilent.Vsa.Instrument

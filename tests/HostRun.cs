@@ -19,6 +19,8 @@ namespace Glacier.Tests
         public const string CloseMs = "ANALYSIS_STANDIN_CLOSE_MS";
         readonly StringWriter _output = new StringWriter();
         readonly TextWriter _console = Console.Out;
+        /// <summary>The pool threads that the test runner keeps busy, counted before the plug-in starts.</summary>
+        readonly int _runnerWorkers = BusyWorkers();
         public readonly HostForm Form;
 
         public HostRun(string measName = "LOC", UiType ui = UiType.Forms)
@@ -68,10 +70,23 @@ namespace Glacier.Tests
 
         public bool WaitForLine(string line) { return WaitFor(() => Lines.Contains(line)); }
 
+        static int BusyWorkers()
+        {
+            int free, freeIo, max, maxIo;
+            ThreadPool.GetAvailableThreads(out free, out freeIo);
+            ThreadPool.GetMaxThreads(out max, out maxIo);
+            return max - free;
+        }
+
         public void Dispose()
         {
-            // What the plug-in handed to the form's thread runs before the form goes.
-            Pump(500);
+            // The plug-in's delayed work (pool threads that sleep, then call the host) ends, and what
+            // it handed to the form's thread runs, before the form goes: none of it reaches the next
+            // test's host. Once the last item queued here runs, every earlier one has started.
+            ManualResetEvent queued = new ManualResetEvent(false);
+            ThreadPool.QueueUserWorkItem(state => queued.Set());
+            WaitFor(() => queued.WaitOne(0) && BusyWorkers() <= _runnerWorkers);
+            Application.DoEvents();
             Form.Close();
             Form.Dispose();
             Console.SetOut(_console);

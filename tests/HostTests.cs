@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.Linq;
 using System.Windows.Forms;
+using Agilent.SA.AppCommon;
 using Agilent.SA.Application.Controls;
 using Agilent.SA.Glacier;
 using Agilent.SA.InstInterfaces;
@@ -96,16 +97,19 @@ namespace Glacier.Tests
                 int line = host.Lines.Length;
                 HostProgram.Execute("HOStname " + Environment.MachineName + ":" + client.Id);
                 Assert.Equal(Environment.MachineName, HostProgram.Execute("HOStname?"));
-                Assert.True(HostRun.WaitFor(() => Message(host).Contains("in use by the Keysight 89600 VSA Software running on host " + Environment.MachineName)));
+                Control message = host.Find("RemoteView", "rtbMessage");
+                Assert.True(HostRun.WaitFor(() => message.Text.Contains("in use by the Keysight 89600 VSA Software running on host " + Environment.MachineName)));
                 Assert.Contains("system data: Auto Align Type = Off", After(host, line));
                 Assert.Contains("title: Keysight - External Client Access - Remote 89600 VSA", After(host, line));
-                Assert.False(host.Key("_localGlacier").Enabled);
+                ImmediateActionButton localKey = host.Key("_localGlacier");
+                Assert.False(localKey.Enabled);
 
                 client.Kill();
                 Assert.True(host.WaitForLine("front panel key: Mode"));
                 Assert.True(host.WaitForLine("system data: KeyboardLockout = False"));
                 Assert.Equal("", HostProgram.Execute("HOStname?"));
-                Assert.True(HostRun.WaitFor(() => host.Key("_localGlacier").Enabled && Message(host).Contains("You can resume local operation")));
+                Assert.True(HostRun.WaitFor(() => localKey.Enabled && message.Text.Contains("You can resume local operation")));
+                Assert.Same(localKey, host.Key("_localGlacier"));
             }
         }
 

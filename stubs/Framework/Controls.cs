@@ -102,6 +102,8 @@ namespace Agilent.SA.Application.Controls
         }
 
         internal void OnActiveViewDisplayed() { ActiveViewDisplayed?.Invoke(this, EventArgs.Empty); }
+
+        public new bool InvokeRequired { get { return WindowThread.InvokeRequired(this); } }
     }
 
     public class ResultsView : UserControl
@@ -109,6 +111,23 @@ namespace Agilent.SA.Application.Controls
         protected DockingManager _dockingManager = new DockingManager();
 
         public string ViewName { get; set; }
+
+        public new bool InvokeRequired { get { return WindowThread.InvokeRequired(this); } }
+    }
+
+    /// <summary>
+    /// InvokeRequired as Windows answers it: a control without a window of its own asks the nearest
+    /// parent that has one. Mono answers false for it, so a hidden view would run another thread's
+    /// call there, beside the form's thread painting the view's text box.
+    /// </summary>
+    static class WindowThread
+    {
+        public static bool InvokeRequired(Control control)
+        {
+            while (control != null && !control.IsHandleCreated)
+                control = control.Parent;
+            return control != null && control.InvokeRequired;
+        }
     }
 
     /// <summary>The softkey context: the panel whose keys the host shows.</summary>

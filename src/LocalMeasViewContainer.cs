@@ -193,6 +193,7 @@ namespace Agilent.SA.Glacier
 					_meas.GlacierTerminated -= new LocalMeasurement.GlacierTerminatedHandler(GlacierTerminated);
 					_meas.GlacierStatusChange -= new LocalMeasurement.GlacierStatusHandler(GlacierStatusChange);
 				    _meas.VsaStart -= new LocalMeasurement.VsaStartHandler(VsaStart);
+					_meas.StartStop -= GlacierMeasStartStop;
 				}
 				this.ActiveViewDisplayed -= new System.EventHandler(OnActiveViewDisplayed);
 
@@ -380,8 +381,15 @@ namespace Agilent.SA.Glacier
             }
         }
 
+		private delegate void _ShowModeMenu();
 		private void ShowModeMenu()
 		{
+			if (this.InvokeRequired)
+			{
+				_ShowModeMenu d = new _ShowModeMenu(ShowModeMenu);
+				this.BeginInvoke(d);
+				return;
+			}
 			IFrontPanel frontPanel = InstrumentServiceProvider.GetService<IFrontPanel>();
             // Simulates a Meas key press so the front panel shows the measurement menu.
             frontPanel.KeyEntry(KeyType.IDD_BTN_MEAS);

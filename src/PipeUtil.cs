@@ -29,6 +29,7 @@ namespace Agilent.SA.Glacier
         private const int INVALID_HANDLE_VALUE = -1;
         public const int INVALID_PIPE = (-1);
         private const int ERROR_BROKEN_PIPE = 109;
+        private const int ERROR_MORE_DATA = 234;
 
         [DllImport("kernel32", EntryPoint = "GetLastError")]
         private static extern Int32 GetLastError();
@@ -60,10 +61,11 @@ namespace Agilent.SA.Glacier
             Int32 hFile,                    // handle to file
             byte[] lpBuffer,                // data buffer
             Int32 nNumberOfBytesToWrite,    // number of bytes to write
-            Int32 lpOverlapped              // overlapped buffer
+            out Int32 lpNumberOfBytesWritten, // number of bytes written
+            IntPtr lpOverlapped             // overlapped buffer
             );
 
-        [DllImport("kernel32", EntryPoint = "ReadFile")]
+        [DllImport("kernel32", EntryPoint = "ReadFile", SetLastError = true)]
         private static extern Int32 ReadFile(
             Int32 hFile,                    // handle to file
             [Out] byte[] lpBuffer,                // data buffer
@@ -114,7 +116,7 @@ namespace Agilent.SA.Glacier
 
         /// <summary>
         /// Each char becomes its 2 bytes in machine order, e.g. "AB" gives 41 00 42 00 on
-        /// little-endian Windows. An empty string yields null, not an empty array.
+        /// little-endian Windows. An empty string yields an empty array.
         /// </summary>
         static private byte[] BytesString(string sVal)
         {
@@ -131,7 +133,7 @@ namespace Agilent.SA.Glacier
                 byteChar.CopyTo(bytes, nIndex);
                 nIndex += byteChar.Length;
             }
-            return bytes;
+            return bytes ?? new byte[0];
         }
 
         /// <summary>
@@ -156,14 +158,17 @@ namespace Agilent.SA.Glacier
             return sVal;
         }
 
-        static public void WritePipe(int hPipe, string sVal)
+        /// <summary>False when the text was not written.</summary>
+        static public bool WritePipe(int hPipe, string sVal)
         {
             if (hPipe == INVALID_PIPE)
-                return;
+                return false;
 
             byte[] bytes = BytesString(sVal);
 
-            int result = PipeUtil.WriteFile(hPipe, bytes, bytes.Length, 0);
+            int nWritten;
+            int result = PipeUtil.WriteFile(hPipe, bytes, bytes.Length, out nWritten, IntPtr.Zero);
+            return result != 0;
         }
 
         /// <summary>
@@ -190,7 +195,8 @@ namespace Agilent.SA.Glacier
         /// <summary>
         /// Reads at most 256 bytes, i.e. 128 chars, per call. True means text was read. False means
         /// the read failed for a reason other than a broken pipe, such as no data yet in no-wait
-        /// mode. Broken means the handle is invalid or the writer has closed.
+        /// mode. Broken means the handle is invalid or the writer has closed. A longer message
+        /// comes in parts, one per call.
         /// </summary>
         static public ReadPipeResult ReadPipe(int hPipe, out string sVal)
         {
@@ -202,12 +208,12 @@ namespace Agilent.SA.Glacier
                 return ReadPipeResult.Broken;
 
             int isGood = ReadFile(hPipe, bytes, bytes.Length, out nBytes, IntPtr.Zero);
-            if (isGood != 0)
+            if (isGood != 0 || Marshal.GetLastWin32Error() == ERROR_MORE_DATA)
             {
                 sVal = StringBytes(bytes, nBytes);
                 return ReadPipeResult.True;
             }
-            else if (GetLastError() != ERROR_BROKEN_PIPE)
+            else if (Marshal.GetLastWin32Error() != ERROR_BROKEN_PIPE)
                 return ReadPipeResult.False;
             return ReadPipeResult.Broken;
         }

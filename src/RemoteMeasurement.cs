@@ -180,7 +180,6 @@ namespace Agilent.SA.Glacier
 
             if (splitValue.Length > 1)
             {
-                int procId = Int32.Parse(splitValue[1] as string);
                 _hostName.Value = splitValue[0];
 
                 // Detach from the previously watched process first, so its later exit cannot clear
@@ -188,13 +187,15 @@ namespace Agilent.SA.Glacier
                 if (_glacierProc != null)
                 {
                     _glacierProc.Exited -= GlacierExited;
+                    _glacierProc.Dispose();
                     _glacierProc = null;
                 }
 
                 try
                 {
-                    // Lookup failures are logged, and _glacierProc stays null, so no exit will be
-                    // detected.
+                    // Lookup failures and a process id that is not a number are logged, and
+                    // _glacierProc stays null, so no exit will be detected.
+                    int procId = Int32.Parse(splitValue[1] as string);
                     this._glacierProc = Process.GetProcessById(procId, splitValue[0]);
                     if (_glacierProc != null)
                     {
@@ -209,6 +210,7 @@ namespace Agilent.SA.Glacier
                 }
             } else if((splitValue[0] == "") && _glacierProc != null) {
                 this._glacierProc.Exited -= GlacierExited;
+                this._glacierProc.Dispose();
                 this._glacierProc = null;
             }
 

@@ -70,8 +70,8 @@ namespace Agilent.SA.Glacier
             string hostName = _meas.HostName.Value;
             if (string.IsNullOrWhiteSpace(hostName))
             {
-                // A new Font is created on each call and never disposed; it is only used for the
-                // italic product names.
+                // A new Font is created on each call for the italic product names, and disposed
+                // once they are written.
                 Font italicFont = new Font(rtbMessage.Font, FontStyle.Italic);
                 rtbMessage.Clear();
                 rtbMessage.AppendTextAsRtf("Waiting for connection from a remote ");
@@ -86,6 +86,7 @@ namespace Agilent.SA.Glacier
                     rtbMessage.AppendTextAsRtf("selecting a new mode using the appropriate ");
                     rtbMessage.AppendTextAsRtf("softkey.");
                 }
+                italicFont.Dispose();
 
             }
             else
@@ -154,6 +155,7 @@ namespace Agilent.SA.Glacier
                 rtbMessage.AppendTextAsRtf("Control->Disconnect ", italicFont);
                 rtbMessage.AppendTextAsRtf("menu item.");
             }
+            italicFont.Dispose();
         }
 
         /// <summary>
@@ -254,12 +256,19 @@ namespace Agilent.SA.Glacier
         /// <param name="args">the host name.</param>
         private void RemoteHostChanged(object sender, VsaEventArgs<string> args)
         {
-            string hostName = args.Item;
-            ShowHostMsg(hostName);
+            // continuation from another thread:
+            if (InvokeRequired)
+            {
+                // recursive call on the main GUI thread, which alone may set the main form's title:
+                _RemoteHostChanged d = new _RemoteHostChanged(RemoteHostChanged);
+                BeginInvoke(d, new object[] { sender, args });
+                return;
+            }
 
-            // if it is cleared while /this/ is the view, this instrument has exited remote mode:
-            if (hostName.Length == 0)
-                ShowModeMenu();
+            string hostName = args.Item;
+            // A cleared name means this instrument has exited remote mode: ShowHostMsg then opens
+            // the mode menu after its delay.
+            ShowHostMsg(hostName);
 
             // conditionally display appropriate title
             IACMainForm f = InstrumentServiceProvider.GetService<IContainerForm>() as IACMainForm;
@@ -328,6 +337,7 @@ namespace Agilent.SA.Glacier
         private delegate void _ShowStartMsg(bool mentionModeMenu);
         private delegate void _ShowHostMsg(string hostName);
         private delegate void _ShowModeMenu();
+        private delegate void _RemoteHostChanged(object sender, VsaEventArgs<string> args);
         #endregion
 
     }

@@ -78,15 +78,23 @@ namespace Glacier.Tests
             return max - free;
         }
 
-        public void Dispose()
+        /// <summary>
+        /// The plug-in's delayed work (pool threads that sleep, then call the host) ends, and what it
+        /// handed to the form's thread runs. Once the last item queued here runs, every earlier one
+        /// has started.
+        /// </summary>
+        public void Settle()
         {
-            // The plug-in's delayed work (pool threads that sleep, then call the host) ends, and what
-            // it handed to the form's thread runs, before the form goes: none of it reaches the next
-            // test's host. Once the last item queued here runs, every earlier one has started.
             ManualResetEvent queued = new ManualResetEvent(false);
             ThreadPool.QueueUserWorkItem(state => queued.Set());
             WaitFor(() => queued.WaitOne(0) && BusyWorkers() <= _runnerWorkers);
             Application.DoEvents();
+        }
+
+        public void Dispose()
+        {
+            // None of the plug-in's delayed work reaches the next test's host.
+            Settle();
             Form.Close();
             Form.Dispose();
             Console.SetOut(_console);

@@ -104,12 +104,18 @@ namespace Glacier.Tests
                 ImmediateActionButton localKey = host.Key("_localGlacier");
                 Assert.False(localKey.Enabled);
 
+                // The client's end comes on a pool thread: the title is still set on the form's
+                // thread, and the mode menu opens once, after its delay.
+                line = host.Lines.Length;
                 client.Kill();
                 Assert.True(host.WaitForLine("front panel key: Mode"));
                 Assert.True(host.WaitForLine("system data: KeyboardLockout = False"));
                 Assert.Equal("", HostProgram.Execute("HOStname?"));
                 Assert.True(HostRun.WaitFor(() => localKey.Enabled && message.Text.Contains("You can resume local operation")));
                 Assert.Same(localKey, host.Key("_localGlacier"));
+                host.Settle();
+                Assert.Contains("title: Keysight - External Client Access - (None)", After(host, line));
+                Assert.Single(After(host, line), l => l.StartsWith("front panel key:"));
             }
         }
 

@@ -106,6 +106,17 @@ namespace Glacier.Tests
             Assert.Equal("second", text);
             Assert.Equal(PipeUtil.ReadPipeResult.False, PipeUtil.ReadPipe(server, out text));
 
+            // An empty text is an empty message; a text of more than 128 chars comes in two parts.
+            PipeUtil.WritePipe(client, "");
+            Assert.Equal(PipeUtil.ReadPipeResult.True, PipeUtil.ReadPipe(server, out text));
+            Assert.Equal("", text);
+            string longText = new string('a', 128) + "tail";
+            PipeUtil.WritePipe(client, longText);
+            Assert.Equal(PipeUtil.ReadPipeResult.True, PipeUtil.ReadPipe(server, out text));
+            string rest;
+            Assert.Equal(PipeUtil.ReadPipeResult.True, PipeUtil.ReadPipe(server, out rest));
+            Assert.Equal(longText, text + rest);
+
             PipeUtil.CloseWritePipe(client);
             Assert.Equal(PipeUtil.ReadPipeResult.Broken, PipeUtil.ReadPipe(server, out text));
             PipeUtil.CloseReadPipe(server);

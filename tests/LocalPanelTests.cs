@@ -150,9 +150,16 @@ namespace Glacier.Tests
                 PanelBase.SetContext(new SoftPanel { Title = "Other" });
                 Assert.Contains(SelectMode, Message(host));
 
-                int presses = Array.FindAll(host.Lines, l => l == "front panel key: IDD_BTN_MEAS").Length;
+                // Coming back to the panel, and the measurement starting, each press the Meas key
+                // from a pool thread's delay: the press reaches the host on the form's thread.
+                Func<int> presses = () => Array.FindAll(host.Lines, l => l == "front panel key: IDD_BTN_MEAS").Length;
+                int pressed = presses();
                 PanelBase.SetContext(local);
-                Assert.True(HostRun.WaitFor(() => Array.FindAll(host.Lines, l => l == "front panel key: IDD_BTN_MEAS").Length > presses));
+                Assert.True(HostRun.WaitFor(() => presses() > pressed));
+                pressed = presses();
+                host.Local.Start();
+                Assert.True(HostRun.WaitFor(() => presses() > pressed));
+                Assert.DoesNotContain(host.Lines, l => l.StartsWith("front panel key:") && l.EndsWith("(off the form's thread)"));
                 events.KillProgram();
                 Assert.True(events.WaitFor("terminated False"));
             }

@@ -292,7 +292,11 @@ namespace Agilent.SA.AppCommon
         IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
     }
 
-    /// <summary>A rich text box that appends text in a given font and colour.</summary>
+    /// <summary>
+    /// A rich text box that appends text in a given font and colour. It keeps no reference to the
+    /// caller's font, which may be disposed at once: Mono's text box keeps the font it is given, so
+    /// it gets a copy.
+    /// </summary>
     public class RichTextBoxEx : RichTextBox
     {
         public Color HiglightColor { get; set; }
@@ -308,7 +312,7 @@ namespace Agilent.SA.AppCommon
             int start = TextLength;
             AppendText(text);
             Select(start, TextLength - start);
-            SelectionFont = font;
+            SelectionFont = new Font(font, font.Style);
             SelectionColor = color;
             Select(TextLength, 0);
         }

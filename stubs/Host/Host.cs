@@ -53,6 +53,12 @@ namespace HostStandIn
             Console.WriteLine("softkeys: " + panel.Title);
         }
 
+        /// <summary>
+        /// The host takes its title and its front panel keys on the form's thread alone: a call
+        /// from another thread is marked so on the console.
+        /// </summary>
+        public static string ThreadMark(Control owner) { return owner.InvokeRequired ? " (off the form's thread)" : ""; }
+
         void OnFormThread(Action action)
         {
             if (InvokeRequired)
@@ -73,7 +79,7 @@ namespace HostStandIn
             set
             {
                 OnFormThread(() => base.Text = value);
-                Console.WriteLine("title: " + value);
+                Console.WriteLine("title: " + value + ThreadMark(this));
             }
         }
 
@@ -140,13 +146,7 @@ namespace HostStandIn
 
         public FrontPanel(Control owner) { _owner = owner; }
 
-        public void KeyEntry(KeyType key)
-        {
-            if (_owner.InvokeRequired)
-                _owner.BeginInvoke(new Action<KeyType>(KeyEntry), key);
-            else
-                Console.WriteLine("front panel key: " + key);
-        }
+        public void KeyEntry(KeyType key) { Console.WriteLine("front panel key: " + key + HostForm.ThreadMark(_owner)); }
     }
 
     public class ScpiServer : IScpiServer

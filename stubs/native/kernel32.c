@@ -1,9 +1,11 @@
 /* Stand-in for the Windows kernel32 calls that PipeUtil makes (not the real kernel32).
  * A named pipe \\.\pipe\NAME is a FIFO called NAME in the temp folder. Each WriteFile is one
  * message (a length word, then the bytes, written at once), so ReadFile returns one message as a
- * message-mode pipe does. The server end never blocks: ReadFile fails with ERROR_PIPE_LISTENING
- * before a writer came, ERROR_NO_DATA when no data waits and ERROR_BROKEN_PIPE once the writer
- * has closed. */
+ * message-mode pipe does: a message longer than its buffer fills the buffer and fails with
+ * ERROR_MORE_DATA, and the next call goes on with the rest. The server end never blocks: ReadFile
+ * fails with ERROR_PIPE_LISTENING before a writer came, ERROR_NO_DATA when no data waits and
+ * ERROR_BROKEN_PIPE once the writer has closed. A failure also sets errno to its code, which is
+ * where Mono takes the last error of a call declared with SetLastError. */
 #include <errno.h>
 #include <fcntl.h>
 #include <limits.h>
@@ -15,9 +17,11 @@
 #include <unistd.h>
 
 #define ERROR_FILE_NOT_FOUND 2
+#define ERROR_INVALID_PARAMETER 87
 #define ERROR_BROKEN_PIPE 109
 #define ERROR_NO_DATA 232
 #define ERROR_PIPE_BUSY 231
+#define ERROR_MORE_DATA 234
 #define ERROR_PIPE_LISTENING 536
 #define MAX_HANDLES 1024
 
@@ -31,6 +35,12 @@ static void fifo_path(const char *name, char *path)
 }
 
 int GetLastError(void) { return last_error; }
+
+static int fail(int code)
+{
+    last_error = errno = code;
+    return 0;
+}
 
 int CreateNamedPipeA(const char *name, unsigned openMode, unsigned pipeMode, int maxInstances,
                      int outSize, int inSize, int timeout, int security)
@@ -65,53 +75,46 @@ int CreateFileA(const char *name, unsigned access, unsigned share, int security,
     return fd;
 }
 
-int WriteFile(int h, const void *buffer, int count, int overlapped)
+/* No overlapped writes here, so the count written must have somewhere to go. */
+int WriteFile(int h, const void *buffer, int count, int *written, void *overlapped)
 {
     char frame[PIPE_BUF];
     uint32_t length = (uint32_t)count;
-    if (count < 0 || count > (int)(sizeof frame - sizeof length)) {
-        last_error = ERROR_NO_DATA;
-        return 0;
-    }
+    if (written == NULL)
+        return fail(ERROR_INVALID_PARAMETER);
+    *written = 0;
+    if (count < 0 || count > (int)(sizeof frame - sizeof length))
+        return fail(ERROR_NO_DATA);
     memcpy(frame, &length, sizeof length);
     memcpy(frame + sizeof length, buffer, count);
-    if (write(h, frame, sizeof length + count) < 0) {
-        last_error = ERROR_BROKEN_PIPE;
-        return 0;
-    }
+    if (write(h, frame, sizeof length + count) < 0)
+        return fail(ERROR_BROKEN_PIPE);
+    *written = count;
     return 1;
 }
 
 int ReadFile(int h, void *buffer, int count, int *read_count, void *overlapped)
 {
     *read_count = 0;
-    if (h < 0 || h >= MAX_HANDLES) {
-        last_error = ERROR_BROKEN_PIPE;
-        return 0;
-    }
+    if (h < 0 || h >= MAX_HANDLES)
+        return fail(ERROR_BROKEN_PIPE);
     if (handles[h].left == 0) {
         uint32_t length;
         ssize_t n = read(h, &length, sizeof length);
-        if (n == 0) {
-            last_error = handles[h].writer_seen ? ERROR_BROKEN_PIPE : ERROR_PIPE_LISTENING;
-            return 0;
-        }
+        if (n == 0)
+            return fail(handles[h].writer_seen ? ERROR_BROKEN_PIPE : ERROR_PIPE_LISTENING);
         handles[h].writer_seen = 1;
-        if (n < 0) {
-            last_error = ERROR_NO_DATA;
-            return 0;
-        }
+        if (n < 0)
+            return fail(ERROR_NO_DATA);
         handles[h].left = length;
     }
     uint32_t want = handles[h].left < (uint32_t)count ? handles[h].left : (uint32_t)count;
     ssize_t n = want ? read(h, buffer, want) : 0;
-    if (n < 0) {
-        last_error = ERROR_NO_DATA;
-        return 0;
-    }
+    if (n < 0)
+        return fail(ERROR_NO_DATA);
     handles[h].left -= (uint32_t)n;
     *read_count = (int)n;
-    return 1;
+    return handles[h].left ? fail(ERROR_MORE_DATA) : 1;
 }
 
 int FlushFileBuffers(int h)

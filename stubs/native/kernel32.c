@@ -50,7 +50,7 @@ int CreateNamedPipeA(const char *name, unsigned openMode, unsigned pipeMode, int
     unlink(path);
     int fd = mkfifo(path, 0600) == 0 ? open(path, O_RDONLY | O_NONBLOCK) : -1;
     if (fd < 0 || fd >= MAX_HANDLES) {
-        last_error = ERROR_FILE_NOT_FOUND;
+        fail(ERROR_FILE_NOT_FOUND);
         return -1;
     }
     strcpy(handles[fd].path, path);
@@ -67,7 +67,7 @@ int CreateFileA(const char *name, unsigned access, unsigned share, int security,
     fifo_path(name, path);
     int fd = open(path, O_WRONLY | O_NONBLOCK);
     if (fd < 0 || fd >= MAX_HANDLES) {
-        last_error = errno == ENXIO ? ERROR_PIPE_BUSY : ERROR_FILE_NOT_FOUND;
+        fail(errno == ENXIO ? ERROR_PIPE_BUSY : ERROR_FILE_NOT_FOUND);
         return -1;
     }
     fcntl(fd, F_SETFL, 0);

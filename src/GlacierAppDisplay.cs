@@ -28,12 +28,12 @@ namespace Agilent.SA.Glacier
 
             if (Application != null)
             {
-                Agilent.SA.Application.IMeasurement currentMeas =Application.GetMeasurement("LOC");
+                Agilent.SA.Application.IMeasurement localMeas =Application.GetMeasurement("LOC");
 
-                if (currentMeas != null)
+                if (localMeas != null)
                 {
-                    _currentMeasView = new LocalMeasViewContainer(currentMeas, this);
-                    AddView(currentMeas, _currentMeasView);
+                    _currentMeasView = new LocalMeasViewContainer(localMeas, this);
+                    AddView(localMeas, _currentMeasView);
                 }
 
                 Agilent.SA.Application.IMeasurement remoteMeas = Application.GetMeasurement("REM");

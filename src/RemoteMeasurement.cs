@@ -84,7 +84,7 @@ namespace Agilent.SA.Glacier
 
             ScpiExtender.SetScpiQuery(_runtimeVers, "CLRVersion");
             // CLRVersion reports the runtime version the assembly was built against.
-            _runtimeVers.Value = GetType().Assembly.ImageRuntimeVersion.ToString();
+            _runtimeVers.Value = GetType().Assembly.ImageRuntimeVersion;
 
             Initialize();
 
@@ -167,7 +167,7 @@ namespace Agilent.SA.Glacier
         /// </summary>
         private void hostName_ValueChanged(object sender, EventArgs e)
         {
-            string saveValue = _hostName.Value.ToString();
+            string saveValue = _hostName.Value;
             string[] splitValue = saveValue.Split(':');
 
             // Any non-empty host name turns auto-align off.
@@ -195,7 +195,7 @@ namespace Agilent.SA.Glacier
                 {
                     // Lookup failures and a process id that is not a number are logged, and
                     // _glacierProc stays null, so no exit will be detected.
-                    int procId = Int32.Parse(splitValue[1] as string);
+                    int procId = Int32.Parse(splitValue[1]);
                     this._glacierProc = Process.GetProcessById(procId, splitValue[0]);
                     if (_glacierProc != null)
                     {
@@ -215,7 +215,7 @@ namespace Agilent.SA.Glacier
             }
 
             if (HostNameChanged != null)
-                HostNameChanged(this, new VsaEventArgs<string>(_hostName.Value.ToString()));
+                HostNameChanged(this, new VsaEventArgs<string>(_hostName.Value));
         }
 
         /// <summary>

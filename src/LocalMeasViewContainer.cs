@@ -501,10 +501,9 @@ namespace Agilent.SA.Glacier
 		private void modeBtnClick(object sender, System.EventArgs e)
 		{
             OneOfNSelectionButton btn = sender as OneOfNSelectionButton;
-            // Mode buttons start at position 2, so position 2 maps to enum value 0 and position 3
+            // Mode buttons start at position C, so position C maps to enum value 0 and position D
             // maps to 1.
-            int i = (int)(btn.Position) - 2;
-            CurrentMode = (GlacierModes)System.Enum.Parse(typeof(GlacierModes), i.ToString());
+            CurrentMode = (GlacierModes)(btn.Position - SoftKeyPosition.C);
             // The selection is read back from the registry, so the buttons always show the stored
             // value.
             UpdateCurrentMode();

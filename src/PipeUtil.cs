@@ -70,7 +70,7 @@ namespace Agilent.SA.Glacier
             Int32 hFile,                    // handle to file
             [Out] byte[] lpBuffer,                // data buffer
             Int32 nNumberOfBytesToRead,     // number of bytes to read
-            out Int32 nNumerOfBytesRead,    // number of bytes written
+            out Int32 lpNumberOfBytesRead,  // number of bytes read
             IntPtr lpOverlapped             // overlapped buffer
             );
 

@@ -141,7 +141,7 @@ namespace Agilent.SA.Glacier
         private delegate void _RemoteHostChanged(object sender, VsaEventArgs<string> args);
         private void RemoteHostChanged(object sender, VsaEventArgs<string> args)
         {
-            string msg = args.Item;
+            string hostName = args.Item;
 
             if (this.InvokeRequired)
             {
@@ -154,7 +154,7 @@ namespace Agilent.SA.Glacier
             {
                 // The Local key is usable only while no client holds the instrument. A non-empty
                 // host disables it and shows the Remote panel.
-                if (msg.Length == 0)	// switch local displays
+                if (hostName.Length == 0)	// switch local displays
                     _sfkPanel.LocalButton.Enabled = true;
                 else
                 {

@@ -284,16 +284,24 @@ namespace Agilent.SA.Glacier
             _bootDone.Set();
         }
 
+        /// <summary>
+        /// Process raises Exited on the thread that first sees the end, which may be the boot
+        /// reader in its HasExited or WaitForExit: the wait for the boot's end runs on a pool
+        /// thread, so that the boot reader never waits for itself.
+        /// </summary>
         private void GlacierProcExited(object sender, EventArgs e)
         {
             Process proc = (Process)sender;
-            // The boot ends before the end of the program is told.
-            _bootDone.WaitOne();
-            bool normalExit = proc.ExitCode == 0;
-            IsGlacierRunning = false;
-            _glacierProc = null;
-            if (GlacierTerminated != null)
-                GlacierTerminated(normalExit);
+            ThreadPool.QueueUserWorkItem(state =>
+            {
+                // The boot ends before the end of the program is told.
+                _bootDone.WaitOne();
+                bool normalExit = proc.ExitCode == 0;
+                IsGlacierRunning = false;
+                _glacierProc = null;
+                if (GlacierTerminated != null)
+                    GlacierTerminated(normalExit);
+            });
         }
 
         private void OnMeasStartStop(bool isRunning)

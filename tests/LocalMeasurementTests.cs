@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Threading;
 using Agilent.SA.Glacier;
 using Xunit;
 
@@ -26,11 +27,19 @@ namespace Glacier.Tests
                 Assert.Equal(BootLines.Concat(new[] { "boot stop False", "terminated True" }), all.Skip(2));
                 Assert.False(host.Local.IsGlacierRunning);
 
-                // Killed during the boot.
+                // Killed during the boot while every pool thread is busy: the boot reader sees the
+                // end first, and the end is still told.
                 events = new LocalEvents(host.Local);
                 host.Local.OnStartButton("A");
                 Assert.True(host.Local.IsGlacierRunning);
+                ManualResetEvent busy = new ManualResetEvent(false);
+                int workers, ports;
+                ThreadPool.GetMinThreads(out workers, out ports);
+                for (int i = 0; i < workers + 2; i++)
+                    ThreadPool.QueueUserWorkItem(state => busy.WaitOne());
                 events.KillProgram();
+                Thread.Sleep(400);
+                busy.Set();
                 Assert.True(events.WaitFor("terminated False"));
                 Assert.Equal(new[] { "boot stop True", "terminated False" }, events.All.Skip(events.All.Length - 2));
                 Assert.False(host.Local.IsGlacierStarting);
